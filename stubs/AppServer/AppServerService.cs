@@ -16,12 +16,13 @@ namespace AppServer
         {
             Log("ProgramLogin", pDataIN);
             pDataOUT = null;
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
+            string given = Convert.ToString(pDataIN[0]);
+            if (string.IsNullOrEmpty(given))
             {
                 pStError = "Login refused: no user given";
                 return 1;
             }
-            this.user = Convert.ToString(pDataIN[0]);
+            this.user = given;
             pDataOUT = new object[] { this.user };
             pStError = "";
             return 0;
@@ -36,8 +37,9 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
+            var answer = Received("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             RecsOut = Params.Length;
-            return Received("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
+            return answer;
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
