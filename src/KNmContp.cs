@@ -331,13 +331,13 @@ namespace KNmContpBD
             {
                 p_data_out = 0;
                 p_txtError = comm.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException timeout)
             {
                 p_data_out = 0;
                 p_txtError = timeout.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -559,6 +559,10 @@ namespace KNmContpBD
             // recreate it later with the same values.
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             this.com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
         
