@@ -284,8 +284,8 @@ namespace KNmContpBD
         /// Connection arguments from the last Set_Appserver call, replayed by InicializaServer to
         /// build a fresh channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_baseAddress;
+        private string g_serviceName;
 
         public KNmContp()
         {
@@ -297,7 +297,7 @@ namespace KNmContpBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_baseAddress, g_serviceName);
             // A login result of 1 is treated as failure and raised with the server's error text;
             // any other value counts as success.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -553,17 +553,17 @@ namespace KNmContpBD
         /// <summary>
         /// Inicializa el objeto de Servidor AppServer
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string baseAddress, string serviceName)
         {
             // The arguments are saved before the channel is built, so InicializaServer can
             // recreate it later with the same values.
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_baseAddress = baseAddress;
+            this.g_serviceName = serviceName;
             if (this.com != null)
             {
                 ((IClientChannel)this.com).Abort();
             }
-            this.com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<IAppServerService>(baseAddress, serviceName).Channel;
         }
         
         #endregion

@@ -3,15 +3,15 @@ namespace KactusDiscovery
     using System.ServiceModel;
 
     /// <summary>
-    /// Builds the session channel to one service of the application server: valueA is the
-    /// server's base address (net.tcp://host:port), valueB the service's name under it.
+    /// Builds the session channel to the service serviceName under the application server's
+    /// baseAddress (net.tcp://host:port).
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string baseAddress, string serviceName)
         {
             var binding = new NetTcpBinding(SecurityMode.None);
-            var factory = new ChannelFactory<T>(binding, new EndpointAddress(valueA + "/" + valueB));
+            var factory = new ChannelFactory<T>(binding, new EndpointAddress(baseAddress + "/" + serviceName));
             KnownTypesSerializerBehavior.Apply(factory.Endpoint.Contract);
             this.Channel = factory.CreateChannel();
         }
