@@ -22,10 +22,10 @@ namespace KNmContpBD
         {
             try
             {
-                var x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller receives a typed empty
                 // variant rather than a null reference.
-                return x == null ? DBNull.Value : x;
+                return result == null ? DBNull.Value : result;
             }
             catch (FaultException fault)
             {
@@ -36,14 +36,14 @@ namespace KNmContpBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return x == null ? DBNull.Value : x;
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return result == null ? DBNull.Value : result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return x == null ? DBNull.Value : x;
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return result == null ? DBNull.Value : result;
             }
             catch (Exception ex)
             {
@@ -85,11 +85,11 @@ namespace KNmContpBD
 
             try
             {
-                var x = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 // Params is always handed back to the COM caller as an empty string, whatever the
                 // server returned through the ref array.
                 Params = "";
-                return x;
+                return result;
             }
             catch (FaultException fault)
             {
@@ -98,16 +98,16 @@ namespace KNmContpBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var x = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 Params = "";
-                return x;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var x = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 Params = "";
-                return x;
+                return result;
             }
 
             catch (Exception ex)
