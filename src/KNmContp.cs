@@ -72,7 +72,7 @@ namespace KNmContpBD
             object[] objParams;
             // Any non-array value, including the empty string set above, is sent as a
             // single-element array, so the server never receives null Params.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 objParams = (object[])Params;
             }
@@ -464,8 +464,7 @@ namespace KNmContpBD
             try
             {
                 object[] dataIn = (object[])pDataIN;
-                int result = com.GenerarRMT(dataIn);
-                return result;
+                return com.GenerarRMT(dataIn);
             }
             catch (FaultException fault)
             {
